@@ -1,0 +1,78 @@
+using System;
+using System.Data;
+using System.IO;
+
+namespace NorleRio
+{
+    /// <summary>
+    /// Writes a DataTable to a CSV file in aPath and returns only the file name, not the full path.
+    /// </summary>
+    public static class Export
+    {
+        public static string ExportCSV(DataTable data, string aPath)
+        {
+            // A temp file is created only to borrow a unique name; that temp file is left in the
+            // temp folder.
+            String fileName = System.IO.Path.GetTempFileName();
+            if (!aPath.EndsWith("\\"))
+                aPath += "\\";
+            fileName = System.IO.Path.GetFileNameWithoutExtension(fileName) + ".csv";
+            try
+            {
+                // A backslash was already ensured above, so the path gets a doubled separator,
+                // which Windows accepts.
+                if (myFile.Exists(aPath + "\\" + fileName))
+                    myFile.Delete(aPath + "\\" + fileName);
+
+                FileStream fStream = new FileStream(aPath + "\\" + fileName, FileMode.OpenOrCreate);
+                try
+                {
+                    StreamWriter sWriter = new StreamWriter(fStream);
+                    try
+                    {
+                        string fov = string.Empty;
+                        for (int i = 0; i < data.Columns.Count; i++)
+                        {
+
+                            if (i > 0)
+                            {
+                                fov += ",";
+                            }
+                            fov += data.Columns[i].ColumnName;
+                        }
+                        sWriter.WriteLine(fov);
+
+                        foreach (DataRow dr in data.Rows)
+                        {
+                            fov = string.Empty;
+                            for (int i = 0; i < data.Columns.Count; i++)
+                            {
+                                if (i > 0)
+                                {
+                                    fov += ",";
+                                }
+                                // Values are written without quoting, so a comma inside a value
+                                // shifts later columns.
+                                fov += dr[i];
+                            }
+
+                            sWriter.WriteLine(fov);
+                        }
+                    }
+                    finally
+                    {
+                        sWriter.Close();
+                    }
+                }
+                finally
+                {
+                    fStream.Close();
+                }
+
+            }
+            catch { }
+
+            return fileName;
+        }
+    }
+}
