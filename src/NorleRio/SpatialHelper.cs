@@ -115,6 +115,7 @@ namespace NorleRio
                 Toll = false;
                 ExitNum = string.Empty;
                 RoadClass = 0;
+                FullAddress = string.Empty;
 
                 if (found)
                 {
@@ -159,10 +160,9 @@ namespace NorleRio
                                     FullAddress = string.Empty;
                                     int houseNumber = 0;
 
-                                    // (Last - First) + First equals Last, so with both set the
-                                    // result is the last house number; for 10 and 20 it is 20.
+                                    // With both set the result is the midpoint; for 10 and 20 it is 15.
                                     if ((FirstHouseNumber != 0) && (LastHouseNumber != 0))
-                                        houseNumber = (LastHouseNumber - FirstHouseNumber) + FirstHouseNumber;
+                                        houseNumber = (LastHouseNumber - FirstHouseNumber) / 2 + FirstHouseNumber;
                                     else if (FirstHouseNumber != 0)
                                         houseNumber = FirstHouseNumber;
                                     else if (LastHouseNumber != 0)
