@@ -154,8 +154,7 @@ namespace NorleRio
     }
 
     /// <summary>
-    /// The parameterless constructor is needed by XmlSerializer. The values have only getters, so
-    /// they are not serialised and read back as defaults.
+    /// The parameterless constructor is needed by XmlSerializer.
     /// </summary>
     public class TripleValues<V1, V2, V3>
     {
@@ -174,15 +173,17 @@ namespace NorleRio
         public V1 Value1
         {
             get { return value1; }
-
+            set { value1 = value; }
         }
         public V2 Value2
         {
             get { return value2; }
+            set { value2 = value; }
         }
         public V3 Value3
         {
             get { return value3; }
+            set { value3 = value; }
         }
 
     }
