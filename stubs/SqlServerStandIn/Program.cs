@@ -165,7 +165,7 @@ namespace SqlServerStandIn
             }
             catch (Exception e)
             {
-                string text = e.Message;
+                string text = e is PostgresException pe ? pe.MessageText : e.Message;
                 w.Write((byte)0xAA);
                 w.Write((ushort)(4 + 1 + 1 + 2 + 2 * text.Length + 1 + 1 + 4));
                 w.Write(50000);
