@@ -19,6 +19,10 @@ namespace SpreadConvert.Tests
                 "<TripleValuesOfStringInt32String><Value1>a</Value1><Value2>2</Value2><Value3>y</Value3></TripleValuesOfStringInt32String>" +
                 "</ArrayOfTripleValuesOfStringInt32String>";
             Assert.Equal("a|1|x", list.DeserializeObject(twice).ToString());
+
+            TripleList<string, int, int, string> triple = new TripleList<string, int, int, string>();
+            triple.Add("a", 1, 2, "x");
+            Assert.Equal("x", triple["a"].Value3);
         }
     }
 }
