@@ -5,15 +5,16 @@ using System.IO;
 namespace NorleRio
 {
     /// <summary>
-    /// Writes a DataTable to a CSV file in aPath and returns only the file name, not the full path.
+    /// Writes a DataTable to a CSV file in aPath and returns only the file name, not the full path,
+    /// or an empty string when the file could not be written.
     /// </summary>
     public static class Export
     {
         public static string ExportCSV(DataTable data, string aPath)
         {
-            // A temp file is created only to borrow a unique name; that temp file is left in the
-            // temp folder.
+            // A temp file is created only to borrow a unique name, and is deleted at once.
             String fileName = System.IO.Path.GetTempFileName();
+            myFile.Delete(fileName);
             if (!aPath.EndsWith("\\"))
                 aPath += "\\";
             fileName = System.IO.Path.GetFileNameWithoutExtension(fileName) + ".csv";
@@ -38,7 +39,7 @@ namespace NorleRio
                             {
                                 fov += ",";
                             }
-                            fov += data.Columns[i].ColumnName;
+                            fov += CsvField(data.Columns[i].ColumnName);
                         }
                         sWriter.WriteLine(fov);
 
@@ -51,9 +52,7 @@ namespace NorleRio
                                 {
                                     fov += ",";
                                 }
-                                // Values are written without quoting, so a comma inside a value
-                                // shifts later columns.
-                                fov += dr[i];
+                                fov += CsvField(dr[i].ToString());
                             }
 
                             sWriter.WriteLine(fov);
@@ -70,9 +69,22 @@ namespace NorleRio
                 }
 
             }
-            catch { }
+            catch
+            {
+                fileName = string.Empty;
+            }
 
             return fileName;
+        }
+
+        /// <summary>
+        /// Quotes a field that holds a comma, quote or line break, doubling its quotes.
+        /// </summary>
+        private static string CsvField(string value)
+        {
+            if (value.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) < 0)
+                return value;
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
         }
     }
 }

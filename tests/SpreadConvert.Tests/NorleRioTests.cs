@@ -20,11 +20,13 @@ namespace SpreadConvert.Tests
             table.Columns.Add("Name");
             table.Rows.Add("1", "x");
             table.Rows.Add("2", "y");
+            table.Rows.Add("3", "a,\"b\"");
             string dir = NewDir();
 
             string name = Export.ExportCSV(table, dir);
 
-            Assert.Equal(new string[] { "Id,Name", "1,x", "2,y" }, File.ReadAllLines(Path.Combine(dir, name)));
+            Assert.Equal(new string[] { "Id,Name", "1,x", "2,y", "3,\"a,\"\"b\"\"\"" }, File.ReadAllLines(Path.Combine(dir, name)));
+            Assert.Equal("", Export.ExportCSV(table, Path.Combine(dir, "missing")));
         }
 
         [Fact]
