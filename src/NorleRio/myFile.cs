@@ -60,7 +60,7 @@ namespace NorleRio
                 string fn = System.IO.Path.GetFileNameWithoutExtension(tFilename);
                 while (Exists(tFilename))
                 {
-                    tFilename = Path.GetDirectoryName(tFilename) + "\\" + fn + "_" + (ctr++).ToString() + ext;
+                    tFilename = Path.Combine(Path.GetDirectoryName(tFilename), fn + "_" + (ctr++).ToString() + ext);
                 }
             }
 

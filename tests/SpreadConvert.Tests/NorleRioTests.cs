@@ -66,6 +66,19 @@ namespace SpreadConvert.Tests
             Assert.Equal("2", File.ReadAllText(Path.Combine(dir, "report_2.txt")));
             Assert.True(myFile.Exists(first) && myFile.Exists(second));
             Assert.False(myFile.Exists(Path.Combine(dir, "a.txt")));
+
+            string cwd = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(dir);
+            try
+            {
+                File.WriteAllText("c.txt", "3");
+                Assert.Equal("report_3.txt", myFile.Move("c.txt", "report.txt", true));
+                Assert.Equal("3", File.ReadAllText(Path.Combine(dir, "report_3.txt")));
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(cwd);
+            }
         }
 
         [Fact]
