@@ -90,8 +90,10 @@ namespace NorleRio
         public DualList<Tkey, V1, V2> DeserializeObject(string xmlString)
         {
             DualList<Tkey, V1, V2> res = new DualList<Tkey, V1, V2>();
-            // The private overload returns null on bad XML, which makes the loop below throw.
+            // The private overload returns null on bad XML, which gives an empty DualList.
             List<TripleValues<Tkey, V1, V2>> list = (List<TripleValues<Tkey, V1, V2>>)DeserializeObject(xmlString, typeof(List<TripleValues<Tkey, V1, V2>>));
+            if (list == null)
+                return res;
 
             foreach (TripleValues<Tkey, V1, V2> dels in list)
             {
