@@ -229,6 +229,7 @@ namespace NorleRio
                                 case "YES":
                                     Toll = true;
                                     break;
+                                case "NO":
                                 case "NEGATIVE":
                                     Toll = false;
                                     break;
