@@ -51,9 +51,8 @@ namespace NorleRio
                     spat.ObjIds[cnt] = stmt.lfetch("object_id");
                     spat.Dist[cnt] = stmt.dfetch("distance");
                     cnt++;
-                    // Stops at three because ObjIds and Dist hold three slots; a fourth would
-                    // overflow the arrays.
-                    if (cnt >= 3)
+                    // Stops when ObjIds and Dist are full; a fourth would overflow the arrays.
+                    if (cnt >= spat.ObjIds.Length)
                         break;
 
                     fnd = stmt.dbSkip();
