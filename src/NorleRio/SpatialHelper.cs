@@ -197,7 +197,7 @@ namespace NorleRio
             
                         if (fnd)
                         {
-                            bool havedirection = true;
+                            bool recognised = true;
                             // Maps traffic flow to 0 for both ways, -1 negative, 1 positive;
                             // unknown values leave Direction at 0 and are not added to the helper.
                             switch (stmt.fetch("direction_of_traffic_flow").ToUpper())
@@ -212,17 +212,16 @@ namespace NorleRio
                                     Direction = 1;
                                     break;
                                 default:
-                                    havedirection = false;
+                                    recognised = false;
                                     break;
                             }
-                            if (havedirection)
+                            if (recognised)
                             {
                                 if (retHelper)
                                     ret.Add("direction", Direction);
                             }
                             
-                            // The flag is reused here to mean the toll value was recognised.
-                            havedirection = true;
+                            recognised = true;
                             switch (stmt.fetch("toll_road_ind").ToUpper())
                             {
                                 case "YES":
@@ -233,10 +232,10 @@ namespace NorleRio
                                     Toll = false;
                                     break;
                                 default:
-                                    havedirection = false;
+                                    recognised = false;
                                     break;
                             }
-                            if (havedirection)
+                            if (recognised)
                             {
                                 if (retHelper)
                                     ret.Add("toll", Toll);
