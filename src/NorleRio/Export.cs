@@ -31,31 +31,31 @@ namespace NorleRio
                     StreamWriter sWriter = new StreamWriter(fStream);
                     try
                     {
-                        string fov = string.Empty;
+                        string line = string.Empty;
                         for (int i = 0; i < data.Columns.Count; i++)
                         {
 
                             if (i > 0)
                             {
-                                fov += ",";
+                                line += ",";
                             }
-                            fov += CsvField(data.Columns[i].ColumnName);
+                            line += CsvField(data.Columns[i].ColumnName);
                         }
-                        sWriter.WriteLine(fov);
+                        sWriter.WriteLine(line);
 
                         foreach (DataRow dr in data.Rows)
                         {
-                            fov = string.Empty;
+                            line = string.Empty;
                             for (int i = 0; i < data.Columns.Count; i++)
                             {
                                 if (i > 0)
                                 {
-                                    fov += ",";
+                                    line += ",";
                                 }
-                                fov += CsvField(dr[i].ToString());
+                                line += CsvField(dr[i].ToString());
                             }
 
-                            sWriter.WriteLine(fov);
+                            sWriter.WriteLine(line);
                         }
                     }
                     finally
