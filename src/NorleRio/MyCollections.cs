@@ -95,10 +95,10 @@ namespace NorleRio
             if (list == null)
                 return res;
 
-            foreach (TripleValues<Tkey, V1, V2> dels in list)
+            foreach (TripleValues<Tkey, V1, V2> entry in list)
             {
-                if (!res.ContainsKey(dels.Value1))
-                   res.Add(dels.Value1, dels.Value2, dels.Value3);
+                if (!res.ContainsKey(entry.Value1))
+                   res.Add(entry.Value1, entry.Value2, entry.Value3);
             }
 
 
