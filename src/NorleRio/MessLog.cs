@@ -16,7 +16,7 @@ namespace NorleRio
         private string fLogFileName;
         private string fLogPath;
         private string OpenFile;
-        private int LDayOfWeek = -1;
+        private int LastDay = -1;
         private bool OverWrite;
         private bool OnePerDay;
         private bool FullMonth;
@@ -157,17 +157,17 @@ namespace NorleRio
 
 			if (this.Count > 0) 
 			{
-				int DayOfWeek;
+				int Day;
 				// When the day number changes, switches to that day's file and, with OverWrite,
 				// deletes it first so last week's or last month's file is replaced.
 				if(this.OnePerDay)
 				{
 					if(FullMonth)
-						DayOfWeek = DateTime.Now.Day;
+						Day = DateTime.Now.Day;
 					else
-						DayOfWeek = (int)DateTime.Now.DayOfWeek + 1;
+						Day = (int)DateTime.Now.DayOfWeek + 1;
 
-					if(LDayOfWeek != DayOfWeek)
+					if(LastDay != Day)
 					{
 						OpenFile = this.GetDtFileName();
 						if (OverWrite)
@@ -225,18 +225,18 @@ namespace NorleRio
 		/// </summary>
 		public string GetDtFileName()
 		{
-			string BaseStr,FileInfo;
+			string Ext,DtFileName;
 			
-			BaseStr = Path.GetExtension(fLogFileName);
+			Ext = Path.GetExtension(fLogFileName);
 			
 			if(FullMonth)
-				this.LDayOfWeek = DateTime.Now.Day;
+				this.LastDay = DateTime.Now.Day;
 			else
-				this.LDayOfWeek = (int)DateTime.Now.DayOfWeek + 1;
+				this.LastDay = (int)DateTime.Now.DayOfWeek + 1;
 
-			FileInfo = fLogPath +"\\"+ Path.GetFileNameWithoutExtension(fLogFileName) + this.LDayOfWeek.ToString() + BaseStr;
+			DtFileName = fLogPath +"\\"+ Path.GetFileNameWithoutExtension(fLogFileName) + this.LastDay.ToString() + Ext;
         
-			return FileInfo;
+			return DtFileName;
 		}
 
 		//
